@@ -392,8 +392,9 @@ public class GameManager : MonoBehaviour
         // Approving lowers pollution by 20 and costs 10 money. From 50 and 50, the result is 30
         // and 40.
         pBar.PollutionDecreaseChoice(20);
-        // This clamps only the local copy, which the bar does not read, so the bar itself can move
-        // outside 0 to 100.
+        pollution = pBar.ReturnPollutionVal();
+        // This clamps only the local copy, which the text shows and the bar does not read, so the
+        // bar itself can move outside 0 to 100.
         if (pollution < 0)
         {
             pollution = 0;
@@ -408,6 +409,7 @@ public class GameManager : MonoBehaviour
         pBar.pollutionText.text = "Pollution: " + pollution + "%";
 
         mBar.MoneyLossChoice(10);
+        money = mBar.ReturnMoneyVal();
         if (money > 100)
         {
             money = 100;
@@ -429,6 +431,7 @@ public class GameManager : MonoBehaviour
         // Denying adds 20 money and 10 pollution. From 50 and 50, the result is money 70 and
         // pollution 60.
         mBar.MoneyGainChoice(20);
+        money = mBar.ReturnMoneyVal();
         if (money > 100)
         {
             money = 100;
@@ -443,6 +446,7 @@ public class GameManager : MonoBehaviour
         mBar.moneyText.text = "Money: " + money + "%";
 
         pBar.PollutionGainChoice(10);
+        pollution = pBar.ReturnPollutionVal();
 
         if (pollution < 0)
         {
