@@ -44,13 +44,19 @@ public class GameTests
         Click("Next");
     }
 
-    // P clicks the pollution button, M the money button; after questions 1 and 2 the reply plays.
+    // P clicks the pollution button, M the money button.
+    private static void Decide(char decision)
+    {
+        Player.Buttons()[decision == 'P' ? 0 : 1].Click();
+        Engine.Run(Player.secondsPerCommand);
+    }
+
+    // After questions 1 and 2 the reply plays.
     private static void Answer(string decisions)
     {
         for (int i = 0; i < decisions.Length; i++)
         {
-            Player.Buttons()[decisions[i] == 'P' ? 0 : 1].Click();
-            Engine.Run(Player.secondsPerCommand);
+            Decide(decisions[i]);
             if (i < 2)
             {
                 Space(2);
@@ -131,6 +137,7 @@ public class GameTests
         ToQuestion1();
         PollutionBar pollution = Find<PollutionBar>();
         MoneyBar money = Find<MoneyBar>();
+        Assert.Contains("Pollution gauge: fill 0.50, 5 points", Player.Screen());
         Click("Approve");
         Assert.Equal(30, pollution.ReturnPollutionVal());
         Assert.Equal(40, money.ReturnMoneyVal());
@@ -157,13 +164,11 @@ public class GameTests
     public void RepliesFollowTheDecisions(string decisions, string afterQuestion1, string afterQuestion2)
     {
         ToQuestion1();
-        Player.Buttons()[decisions[0] == 'P' ? 0 : 1].Click();
-        Engine.Run(Player.secondsPerCommand);
+        Decide(decisions[0]);
         Assert.Contains("Dialogue: " + afterQuestion1, Player.Screen());
         Space(2);
         Click("Next");
-        Player.Buttons()[decisions[1] == 'P' ? 0 : 1].Click();
-        Engine.Run(Player.secondsPerCommand);
+        Decide(decisions[1]);
         Assert.Contains("Dialogue: " + afterQuestion2, Player.Screen());
     }
 
