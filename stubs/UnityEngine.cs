@@ -340,7 +340,7 @@ namespace UnityEngine
             SceneManagement.SceneManager.pending = null;
         }
 
-        public static void Frame()
+        private static void Frame()
         {
             frame++;
             down = pressed;
