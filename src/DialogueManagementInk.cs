@@ -72,7 +72,8 @@ public class DialogueManagementInk : MonoBehaviour
         }
 
         // replacing enter to help update the story logic with call of continue story
-        if (Input.GetKeyDown(KeyCode.Space))
+        // (choices that are showing wait for a click)
+        if (Input.GetKeyDown(KeyCode.Space) && currentStory.currentChoices.Count == 0)
         {
             ContinueStory();
         }

@@ -393,8 +393,7 @@ public class GameManager : MonoBehaviour
         // and 40.
         pBar.PollutionDecreaseChoice(20);
         pollution = pBar.ReturnPollutionVal();
-        // This clamps only the local copy, which the text shows and the bar does not read, so the
-        // bar itself can move outside 0 to 100.
+        // The clamped value goes back to the bar, so the bar and the text stay within 0 to 100.
         if (pollution < 0)
         {
             pollution = 0;
@@ -405,6 +404,7 @@ public class GameManager : MonoBehaviour
             pollution = 100;
         }
 
+        pBar.SetPollutionVal(pollution);
         pBar.PollutionBarChanger();
         pBar.pollutionText.text = "Pollution: " + pollution + "%";
 
@@ -421,6 +421,7 @@ public class GameManager : MonoBehaviour
         }
 
 
+        mBar.SetMoneyVal(money);
         mBar.MoneyBarChanger();
         mBar.moneyText.text = "Money: " + money + "%";
 
@@ -442,6 +443,7 @@ public class GameManager : MonoBehaviour
             money = 0;
         }
 
+        mBar.SetMoneyVal(money);
         mBar.MoneyBarChanger();
         mBar.moneyText.text = "Money: " + money + "%";
 
@@ -458,6 +460,7 @@ public class GameManager : MonoBehaviour
             pollution = 100;
         }
 
+        pBar.SetPollutionVal(pollution);
         pBar.PollutionBarChanger();
         pBar.pollutionText.text = "Pollution: " + pollution + "%"; ;
     }

@@ -87,4 +87,9 @@ public class MoneyBar : MonoBehaviour
         return money;
     }
 
+    public void SetMoneyVal(float moneyValue)
+    {
+        money = moneyValue;
+    }
+
 }

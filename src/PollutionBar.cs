@@ -86,5 +86,10 @@ public class PollutionBar : MonoBehaviour
         return pollution;
     }
 
+    public void SetPollutionVal(float pollutionValue)
+    {
+        pollution = pollutionValue;
+    }
+
 
 }

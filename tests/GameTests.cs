@@ -107,6 +107,7 @@ public class GameTests
     {
         Load("main");
         Click("Continue");
+        Space();
         Assert.Equal(new[] { "Go ahead.", "Not now." }, Player.Buttons().Select(Player.Label));
         Click("Not now.");
         Assert.Contains("Dialogue: Very well. Just keep an eye on both gauges.", Player.Screen());
@@ -223,20 +224,23 @@ public class GameTests
     }
 
     [Fact]
-    public void MoneyFreezesAtZeroWhilePollutionGoesBelowAndTheTextsClamp()
+    public void TheClampReachesTheBarsAndMoneyFreezesAtZero()
     {
         Load("main");
         PollutionBar pollution = Find<PollutionBar>();
         MoneyBar money = Find<MoneyBar>();
-        pollution.PollutionDecreaseChoice(50);
-        money.MoneyLossChoice(50);
+        money.MoneyGainChoice(40);
+        Find<GameManager>().UpdateMoney();
+        Assert.Equal(100, money.ReturnMoneyVal());
+        pollution.PollutionDecreaseChoice(60);
+        money.MoneyLossChoice(90);
         Find<GameManager>().UpdatePollution();
-        Assert.Equal(-20, pollution.ReturnPollutionVal());
+        Assert.Equal(0, pollution.ReturnPollutionVal());
         Assert.Equal(0, money.ReturnMoneyVal());
         Assert.Equal("Pollution: 0%", pollution.pollutionText.text);
         Find<GameManager>().UpdateMoney();
         Assert.Equal(0, money.ReturnMoneyVal());
-        Assert.Equal(-20, pollution.ReturnPollutionVal());
+        Assert.Equal(10, pollution.ReturnPollutionVal());
     }
 
     [Fact]
